@@ -309,6 +309,7 @@ namespace BooksView
 			}
 			
 			pageHostBaseIndex = 0;
+			pageConteinerBaseIndex = 0;
 			
 			this.JumpToPage(ChapterIndex, PageIndex);
 		}

@@ -138,6 +138,10 @@ namespace BooksView
                     }
                 }
             }
+            // The host gets every tap, to show its own controls.
+            if (this.TappEvent != null)
+                this.TappEvent(this, args);
+
             // Indicate event is handled...
             args.Handled = true;
             base.OnTapped(args);
@@ -428,6 +432,7 @@ namespace BooksView
             }
 
             this.pageHostBaseIndex = 0;
+            this.pageConteinerBaseIndex = 0;
             this.JumpToPage(this.ChapterIndex, this.PageIndex);
         }
 

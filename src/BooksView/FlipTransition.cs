@@ -32,6 +32,7 @@ namespace BooksView
             for (int index = 0; index < 3; index++)
             {
                 projections[index] = new PlaneProjection { CenterOfRotationX = 0 };
+                pageContainers[index].Projection = projections[index];
             }
         }
 
@@ -71,8 +72,8 @@ namespace BooksView
                 Canvas.SetZIndex(pageContainers[baseIndex], 2);
                 Canvas.SetZIndex(pageContainers[priorIndex], 3);
 
-                // Adding 1 maps -1..0 onto 0..90 degrees, so the prior page starts fully edge-on
-                // at -1 and lies flat at 0.
+                // Adding 1 maps -1..0 onto 0..90 degrees, so the prior page lies flat at -1 and
+                // is fully edge-on at 0.
                 projections[priorIndex].RotationY = 90 * (fraction + 1);
                 projections[baseIndex].RotationY = 0;
                 projections[nextIndex].RotationY = 0;

@@ -923,10 +923,9 @@ namespace BooksView
                      var block_str = listBlock.ElementAt(i);
 
                      var paragraph = new ParagraphInfo();
-                     // This paragraph shares the caller's StyleInfo instance rather than a clone,
-                     // so setting addLastParagraph here also changes style_class for the text
-                     // nodes that come later.
-                     paragraph.Style = style_class;
+                     // The style is cloned so that setting addLastParagraph on this paragraph does
+                     // not leak into the other paragraphs built from style_class.
+                     paragraph.Style = (StyleInfo)style_class.Clone();
                      paragraph.Text = block_str;
 
                      if (!firstStr)

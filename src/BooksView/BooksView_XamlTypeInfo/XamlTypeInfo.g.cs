@@ -739,4 +739,110 @@ namespace BooksView.BooksView_XamlTypeInfo
             }
         }
 
+        /// <summary>
+        /// What an app's XAML asks for this library's types; it hands each request on to
+        /// XamlTypeInfoProvider.
+        /// </summary>
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public sealed class XamlMetaDataProvider : global::Windows.UI.Xaml.Markup.IXamlMetadataProvider
+        {
+            private XamlTypeInfoProvider _provider = new XamlTypeInfoProvider();
+
+            public global::Windows.UI.Xaml.Markup.IXamlType GetXamlType(global::System.Type type)
+            {
+                return _provider.GetXamlTypeByType(type);
+            }
+
+            public global::Windows.UI.Xaml.Markup.IXamlType GetXamlType(string fullName)
+            {
+                return _provider.GetXamlTypeByName(fullName);
+            }
+
+            public global::Windows.UI.Xaml.Markup.XmlnsDefinition[] GetXmlnsDefinitions()
+            {
+                return new global::Windows.UI.Xaml.Markup.XmlnsDefinition[0];
+            }
+        }
+
+        internal delegate object Activator();
+        internal delegate void AddToCollection(object instance, object item);
+        internal delegate void AddToDictionary(object instance, object key, object item);
+
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        internal class XamlMember : global::Windows.UI.Xaml.Markup.IXamlMember
+        {
+            XamlTypeInfoProvider _provider;
+            string _name;
+            string _typeName;
+            bool _isDependencyProperty;
+            bool _isReadOnly;
+
+            public XamlMember(XamlTypeInfoProvider provider, string name, string typeName)
+            {
+                _provider = provider;
+                _name = name;
+                _typeName = typeName;
+            }
+
+            public string Name
+            {
+                get { return _name; }
+            }
+
+            public global::Windows.UI.Xaml.Markup.IXamlType Type
+            {
+                get { return _provider.GetXamlTypeByName(_typeName); }
+            }
+
+            public global::Windows.UI.Xaml.Markup.IXamlType TargetType
+            {
+                get { return null; }
+            }
+
+            public bool IsAttachable
+            {
+                get { return false; }
+            }
+
+            public bool IsDependencyProperty
+            {
+                get { return _isDependencyProperty; }
+            }
+
+            public bool IsReadOnly
+            {
+                get { return _isReadOnly; }
+            }
+
+            public Func<object, object> Getter { get; set; }
+
+            public Action<object, object> Setter { get; set; }
+
+            public void SetIsDependencyProperty()
+            {
+                _isDependencyProperty = true;
+            }
+
+            public void SetIsReadOnly()
+            {
+                _isReadOnly = true;
+            }
+
+            public object GetValue(object instance)
+            {
+                if (Getter != null)
+                    return Getter(instance);
+                else
+                    throw new InvalidOperationException("GetValue");
+            }
+
+            public void SetValue(object instance, object value)
+            {
+                if (Setter != null)
+                    Setter(instance, value);
+                else
+                    throw new InvalidOperationException("SetValue");
+            }
+        }
+
 }
