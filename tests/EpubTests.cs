@@ -141,5 +141,18 @@ namespace BooksView.Tests
             // A name under DirectoryPreface is found without the folder.
             Assert.NotNull(accessor.GetFile("style.css"));
         }
+
+        [Fact]
+        public void OpensTheUserGuide()
+        {
+            using (Stream stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "UserGuide.txt")))
+            {
+                var epub = new Epub(stream);
+
+                Assert.Equal("BooksView User Guide", epub.Title.First());
+                Assert.Equal(2, epub.TOC.Count);
+                Assert.All(epub.TOC, navPoint => Assert.Contains("<body>", navPoint.ContentData.Content));
+            }
+        }
     }
 }
