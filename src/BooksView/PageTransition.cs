@@ -7,8 +7,7 @@ namespace BooksView
     /// <summary>
     /// Shows the turn between the three page containers that a viewer cycles through.
     /// FractionalBaseIndex is the shown container plus the part of a turn done: 1.5 is container
-    /// 1 turned half way to container 2, and 0.5 is container 1 with the prior container 0 half
-    /// way back in. This base class shows no turn; FlipTransition does.
+    /// 1 half turned away over container 2. This base class shows no turn; FlipTransition does.
     /// </summary>
     public class PageTransition : DependencyObject
     {

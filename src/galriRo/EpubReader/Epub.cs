@@ -121,7 +121,7 @@ namespace galriRo.EpubReader
 
         static bool IsText(string mediaType)
         {
-            return mediaType.StartsWith("text/") || mediaType.EndsWith("xml") || mediaType.EndsWith("+xml");
+            return mediaType.StartsWith("text/") || mediaType.EndsWith("xml");
         }
 
         static string Normalize(string path)
