@@ -27,8 +27,7 @@ namespace galriRo.EpubReader
             // META-INF/container.xml names the OPF; manifest hrefs are relative to the OPF's folder.
             XDocument container = LoadXml("META-INF/container.xml");
             string opfPath = container.Descendants().First(e => e.Name.LocalName == "rootfile").Attribute("full-path").Value;
-            int slash = opfPath.LastIndexOf('/');
-            this.package.DirectoryPreface = slash < 0 ? string.Empty : opfPath.Substring(0, slash + 1);
+            this.package.DirectoryPreface = Folder(opfPath);
 
             XDocument opf = LoadXml(opfPath);
             XNamespace dc = "http://purl.org/dc/elements/1.1/";
@@ -83,8 +82,7 @@ namespace galriRo.EpubReader
             if (tocId != null && items.TryGetValue(tocId, out ncx))
             {
                 // Content src values are relative to the NCX, which may sit in another folder.
-                int ncxSlash = ncx.Key.LastIndexOf('/');
-                string ncxFolder = ncxSlash < 0 ? string.Empty : ncx.Key.Substring(0, ncxSlash + 1);
+                string ncxFolder = Folder(ncx.Key);
                 var byHref = new Dictionary<string, ContentData>();
                 foreach (KeyValuePair<string, ContentData> item in items.Values)
                 {
@@ -122,6 +120,14 @@ namespace galriRo.EpubReader
         static bool IsText(string mediaType)
         {
             return mediaType.StartsWith("text/") || mediaType.EndsWith("xml");
+        }
+
+        /// <summary>
+        /// The folder part of a path, with its closing slash; empty for a file at the top.
+        /// </summary>
+        static string Folder(string path)
+        {
+            return path.Substring(0, path.LastIndexOf('/') + 1);
         }
 
         static string Normalize(string path)
