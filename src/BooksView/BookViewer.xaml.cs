@@ -37,14 +37,14 @@ namespace BooksView
 				"ChapterIndex",
 				typeof(int),
 				typeof(BookViewer),
-				new PropertyMetadata(null, OnPageChanged));				
+				new PropertyMetadata(0, OnPageChanged));				
 
 		public static readonly DependencyProperty PageIndexProperty = 
 			DependencyProperty.Register(
 				"PageIndex",
 				typeof(int),
 				typeof(BookViewer),
-				new PropertyMetadata(null, OnPageChanged));		
+				new PropertyMetadata(0, OnPageChanged));		
         
 		/// <summary>
 		/// Six hosts form a ring of three two-page spreads: base and base+1 are the visible spread,
@@ -607,15 +607,17 @@ namespace BooksView
 		protected override void OnManipulationCompleted(ManipulationCompletedRoutedEventArgs e)
 		{
 			// A drag must pass 30 percent of the page width to turn the page; anything shorter
-			// springs back.
-			if (dragFactor > 0.3)
-				AnimateToNextPage();
-			else {
-				if (dragFactor < -0.3)
-					AnimateToPrevPage();
-				else
-					AnimateToSamePage();
-				dragFactor = 0;
+			// springs back. A drag that began during an animation starts none.
+			if (gestureInProgress) {
+				if (dragFactor > 0.3)
+					AnimateToNextPage();
+				else {
+					if (dragFactor < -0.3)
+						AnimateToPrevPage();
+					else
+						AnimateToSamePage();
+					dragFactor = 0;
+				}
 			}
 			
 			gestureInProgress = false;

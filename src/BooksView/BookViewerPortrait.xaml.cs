@@ -36,10 +36,10 @@ namespace BooksView
         /// ChapterIndex and PageIndex share one callback, so either change raises PageChanged.
         /// </summary>
         public static readonly DependencyProperty ChapterIndexProperty =
-            DependencyProperty.Register("ChapterIndex", typeof(int), typeof(BookViewerPortrait), new PropertyMetadata(null, OnPageChanged));
+            DependencyProperty.Register("ChapterIndex", typeof(int), typeof(BookViewerPortrait), new PropertyMetadata(0, OnPageChanged));
 
         public static readonly DependencyProperty PageIndexProperty =
-            DependencyProperty.Register("PageIndex", typeof(int), typeof(BookViewerPortrait), new PropertyMetadata(null, OnPageChanged));
+            DependencyProperty.Register("PageIndex", typeof(int), typeof(BookViewerPortrait), new PropertyMetadata(0, OnPageChanged));
 
         bool animationInProgress;
         bool gestureInProgress;
@@ -192,18 +192,21 @@ namespace BooksView
 
         protected override void OnManipulationCompleted(ManipulationCompletedRoutedEventArgs e)
         {
-            // Check...
-            if (this.dragFactor > 0.3)
+            // A drag that began during an animation starts no second one.
+            if (this.gestureInProgress)
             {
-                this.AnimateToNextPage();
-            }
-            else if (this.dragFactor < -0.3)
-            {
-                this.AnimateToPrevPage();
-            }
-            else
-            {
-                this.AnimateToSamePage();
+                if (this.dragFactor > 0.3)
+                {
+                    this.AnimateToNextPage();
+                }
+                else if (this.dragFactor < -0.3)
+                {
+                    this.AnimateToPrevPage();
+                }
+                else
+                {
+                    this.AnimateToSamePage();
+                }
             }
 
             // Reste drag positions...
