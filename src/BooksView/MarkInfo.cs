@@ -32,5 +32,15 @@ namespace BooksView
         {
             return this.ChaptersIndex == other.ChaptersIndex && this.PageIndex == other.PageIndex && this.ID == other.ID;
         }
+
+        public override bool Equals(object obj)
+        {
+            return obj is MarkInfo && this.Equals((MarkInfo)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(this.ChaptersIndex, this.PageIndex, this.ID);
+        }
     }
 }
