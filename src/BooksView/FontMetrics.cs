@@ -250,13 +250,17 @@ namespace BooksView
         }
 
         /// <summary>
-        /// Shares the normal cache but skips the space correction, so whichever of this indexer or
-        /// normal() first measures ' ' fixes the value both return.
+        /// Shares the normal cache; a space goes through normal(), so it gets the same correction.
         /// </summary>
         public double this[char ch]
         {
             get
             {
+                if (ch == ' ')
+                {
+                    return this.normal(ch);
+                }
+
                 int hi = (ch >> 8) & 0xff;
                 int lo = (ch >> 00) & 0xff;
 
