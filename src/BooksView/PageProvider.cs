@@ -124,7 +124,7 @@ namespace BooksView
          if (tempTitle.EndsWith("-0"))
             tempTitle = tempTitle.Remove(tempTitle.Length - 2);
          Book.TitleBook = tempTitle;
-         Book.AuthorBook = epub.Creator.First();
+         Book.AuthorBook = epub.Creator.FirstOrDefault();
          Book.ID = PathBook;
 
          RePreprocessBook();
@@ -154,7 +154,7 @@ namespace BooksView
          }
          // For an ordinary book, if the first extended-data entry is a picture, it is saved
          // synchronously and placed alone on a cover page before the chapters are parsed.
-         if (!PathBook.StartsWith("help"))
+         if (!PathBook.StartsWith("help") && epub.ExtendedData.Count > 0)
          { 
             var first_ExtData = epub.ExtendedData.First();
 
@@ -207,8 +207,9 @@ namespace BooksView
       public void ParseEpubBook(List<NavPoint> l_np)
       {
          // A table of contents with at most one entry cannot split the book, so every content item
-         // becomes its own chapter, numbered from 1.
-         if (NavPointCount(l_np) <= 1)
+         // becomes its own chapter, numbered from 1. The count is of the whole table, since the
+         // nested entries come here too.
+         if (NavPointCount(epub.TOC) <= 1)
          {
             int page_number = 1;
             foreach (var page in epub.Content)
@@ -219,15 +220,18 @@ namespace BooksView
          }
          else
          {
-            // Only the first item whose key starts with "cover" or "title" is parsed, and it is
-            // titled with the book title before the table of contents entries are processed.
-            foreach (var item in epub.Content)
+            // Only the first item whose key starts with "cover" or "title" is parsed, once, and it
+            // is titled with the book title before the table of contents entries are processed.
+            if (l_np == epub.TOC)
             {
-               if (item.Key.ToLower().StartsWith("cover")
-                     || item.Key.ToLower().StartsWith("title"))
+               foreach (var item in epub.Content)
                {
-                  ParseSectionBook(item.Value.Content, Book.TitleBook);
-                  break;
+                  if (item.Key.ToLower().StartsWith("cover")
+                        || item.Key.ToLower().StartsWith("title"))
+                  {
+                     ParseSectionBook(item.Value.Content, Book.TitleBook);
+                     break;
+                  }
                }
             }
             foreach (NavPoint np in l_np)
@@ -258,8 +262,8 @@ namespace BooksView
                   var folder = ApplicationData.Current.LocalFolder;
 
                   IRandomAccessStream rasStream = null;
-                  // A name with a '/' is written into a subfolder named by its first segment.
-                  // Segments after the second are ignored.
+                  // A name with a '/' is written into the subfolders that its segments name, so
+                  // createImage finds it under the same path.
                   string[] temp_name_and_folder = fileName.Split('/');
 
                   if (temp_name_and_folder.Count() < 2)
@@ -271,10 +275,14 @@ namespace BooksView
                   }
                   else
                   {
-                     var img_folder = await folder.CreateFolderAsync(
-                                 temp_name_and_folder[0], CreationCollisionOption.OpenIfExists);
+                     var img_folder = folder;
+                     for (int i = 0; i < temp_name_and_folder.Length - 1; i++)
+                     {
+                        img_folder = await img_folder.CreateFolderAsync(
+                                 temp_name_and_folder[i], CreationCollisionOption.OpenIfExists);
+                     }
                      var f = await img_folder.CreateFileAsync(
-                                      temp_name_and_folder[1], CreationCollisionOption.ReplaceExisting);
+                                      temp_name_and_folder.Last(), CreationCollisionOption.ReplaceExisting);
 
                      rasStream = await f.OpenAsync(FileAccessMode.ReadWrite);
 
@@ -298,6 +306,7 @@ namespace BooksView
                      {
                         outputStream.Dispose();
                      }
+                     rasStream.Dispose();
                   }
                }
                catch (Exception)
@@ -323,10 +332,14 @@ namespace BooksView
                   }
                   else
                   {
-                     var img_folder = await folder.CreateFolderAsync(
-                                 temp_name_and_folder[0], CreationCollisionOption.OpenIfExists);
+                     var img_folder = folder;
+                     for (int i = 0; i < temp_name_and_folder.Length - 1; i++)
+                     {
+                        img_folder = await img_folder.CreateFolderAsync(
+                                 temp_name_and_folder[i], CreationCollisionOption.OpenIfExists);
+                     }
                      var f = await img_folder.CreateFileAsync(
-                                      temp_name_and_folder[1], CreationCollisionOption.ReplaceExisting);
+                                      temp_name_and_folder.Last(), CreationCollisionOption.ReplaceExisting);
 
                      rasStream = await f.OpenAsync(FileAccessMode.ReadWrite);
 
@@ -348,6 +361,7 @@ namespace BooksView
                      {
                         outputStream.Dispose();
                      }
+                     rasStream.Dispose();
                   }
                }
                catch (Exception)
@@ -1550,18 +1564,25 @@ namespace BooksView
                   tempParag.CoverPage = false;
 
                   // An image found while the first chapter has no finished pages becomes the
-                  // cover. It fills a whole page and is saved synchronously, so the file exists
-                  // before the cover is shown.
+                  // cover. It fills a whole page of its own, so text before it is closed on the
+                  // page before, and it is saved synchronously, so the file exists before the
+                  // cover is shown.
                   if (Book.Chapters.Count == 1)
                   {
                      if (listPages.Count == 0)
                      {
                         SaveToIsoStore(Book.ID + "_" + key.Key, byteArr, true);
                         tempParag.CoverPage = true;
+                        if (curr_Page.Paragraphs.Count > 0)
+                        {
+                           listPages.Add(curr_Page);
+                           curr_Page = new PageInfo();
+                        }
                         curr_Page.Paragraphs.Add(tempParag);
 
                         listPages.Add(curr_Page);
                         curr_Page = new PageInfo();
+                        lineCount = 0;
                      }
                      else
                      {
