@@ -549,7 +549,6 @@ namespace BooksView
 				var pt = args.GetPosition(this);
 				
 				int pageWidth = (int)pageContainer0.ActualWidth;
-				double pageHeight = pageContainer0.ActualHeight;
 				
 				// Left half goes back, right half goes forward; a tap exactly on the middle or
 				// outside the control does nothing.
@@ -790,11 +789,11 @@ namespace BooksView
         void OnBookViewerPageChanged(object sender, EventArgs args)
         {
             Book b = PageProvider.Book;
-            int PageIndexAfter = this.ChapterIndex;
-            int PageIndexBefor = this.PageIndex;
+            int chapterIndex = this.ChapterIndex;
+            int pageIndex = this.PageIndex;
             // The saved position is only written when it lies inside the book; otherwise the
             // labels show the start of the last chapter as a fallback.
-            if (PageIndexAfter < b.Chapters.Count && PageIndexBefor < b.Chapters[PageIndexAfter].Pages_r.Count)
+            if (chapterIndex < b.Chapters.Count && pageIndex < b.Chapters[chapterIndex].Pages_r.Count)
             {
                 b.CurrentChapterIndex = this.ChapterIndex;
                 b.CurrentPageIndex = this.PageIndex;
@@ -815,17 +814,17 @@ namespace BooksView
             else if (b.Chapters.Count > 0)
             {
 
-                int m = 0;
+                int lastChapterStart = 0;
                 for (int i = 0; i < b.Chapters.Count - 1; i++)
                 {
-                    m += b.Chapters.ElementAt(i).Pages_r.Count;
+                    lastChapterStart += b.Chapters.ElementAt(i).Pages_r.Count;
                 }
 
                 try
                 {
                     this.TitleBook.Text = b.TitleBook == null ? "" : b.TitleBook;
-                    this.NumberPage1.Text = m.ToString();
-                    this.NumberPage2.Text = (m+1).ToString();
+                    this.NumberPage1.Text = lastChapterStart.ToString();
+                    this.NumberPage2.Text = (lastChapterStart+1).ToString();
                 }
                 catch (Exception)
                 {

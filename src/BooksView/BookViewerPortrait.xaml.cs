@@ -122,7 +122,6 @@ namespace BooksView
 
                     Point ptTapped = args.GetPosition(this);
                     int xPage = (int)this.pageContainer0.ActualWidth;
-                    int yPage = (int)this.pageContainer0.ActualHeight;
 
                     // The left half turns back and the right half turns forward. The exact middle
                     // and the edges do nothing, and width 601 splits at 300 by integer division.
@@ -371,7 +370,7 @@ namespace BooksView
                         {
                             richText.Select(current, current.GetPositionAtOffset(this.m.Words.Length, LogicalDirection.Forward));
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                         }
                         // Set the range to the selected range.
