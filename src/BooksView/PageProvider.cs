@@ -504,7 +504,7 @@ namespace BooksView
       private StyleInfo GetStyle(string class_style)
       {
          if (class_style.Equals(String.Empty))
-            return new StyleInfo(); ;
+            return new StyleInfo();
 
          Dictionary<string, string> css = CSS.GetProperties(class_style);
          StyleInfo st_css = new StyleInfo();
@@ -644,7 +644,6 @@ namespace BooksView
          lastString = string.Empty;
          bool firstStr = true;
 
-         var nodes = el.Nodes();
          foreach (var inodes in el.Nodes())
          {
             switch (inodes.NodeType)
@@ -818,7 +817,6 @@ namespace BooksView
          lastString = string.Empty;
          bool firstStr = true;
 
-         var nodes = ell.Nodes();
          foreach (var inodes in ell.Nodes())
          {
             switch (inodes.NodeType)
@@ -984,7 +982,6 @@ namespace BooksView
          lastString = string.Empty;
          bool firstStr = true;
 
-         var nodes = el.Nodes();
          foreach (var inodes in el.Nodes())
          {
             switch (inodes.NodeType)
@@ -1145,7 +1142,6 @@ namespace BooksView
 
       private void ParseTitleTag(XElement el, StyleInfo style_class)
       {
-         var nodes = el.Nodes();
          foreach (var inodes in el.Nodes())
          {
             switch (inodes.NodeType)
@@ -1414,10 +1410,10 @@ namespace BooksView
             if (href != null)
             {
                uri = href.Value;
-               var z = new Uri(uri);
+               var linkUri = new Uri(uri);
                // Only http, https and mailto links are kept. A relative or invalid href makes the
                // Uri constructor throw, and the link ends up as empty.
-               if (z.Scheme != "http" && z.Scheme != "https" && z.Scheme != "mailto")
+               if (linkUri.Scheme != "http" && linkUri.Scheme != "https" && linkUri.Scheme != "mailto")
                {
                   uri = string.Empty;
                }
@@ -1480,8 +1476,8 @@ namespace BooksView
             if (href != null)
             {
                uri = href.Value;
-               var z = new Uri(uri);
-               if (z.Scheme != "http" && z.Scheme != "https" && z.Scheme != "mailto")
+               var linkUri = new Uri(uri);
+               if (linkUri.Scheme != "http" && linkUri.Scheme != "https" && linkUri.Scheme != "mailto")
                {
                   uri = string.Empty;
                }
@@ -1794,7 +1790,7 @@ namespace BooksView
          // No pages can be given out until SetPageSize has been called with a non-empty size.
          if (pageSize.IsEmpty)
          {
-            pageIndex = -1; ;
+            pageIndex = -1;
             return pageIndex;
          }
 
@@ -1876,7 +1872,7 @@ namespace BooksView
 
          var pageContent = GetRichTextBox();
 
-         var linkedList_paragraph = new List<Paragraph>();
+         var pageParagraphs = new List<Paragraph>();
 
          foreach (var info in pageInfo.Paragraphs)
          {
@@ -1885,10 +1881,10 @@ namespace BooksView
 
             // Runs marked addLastParagraph are joined onto the previous Paragraph, so inline bold,
             // italic and link text stays on the same line. The alignment of the first run is kept.
-            if (info.Style.addLastParagraph && linkedList_paragraph.Count > 0)
+            if (info.Style.addLastParagraph && pageParagraphs.Count > 0)
             {
                addPara = false;
-               paragraph = linkedList_paragraph.Last();
+               paragraph = pageParagraphs.Last();
             }
 
             if (addPara)
@@ -1984,7 +1980,7 @@ namespace BooksView
             if (addPara)
             {
                pageContent.Blocks.Add(paragraph);
-               linkedList_paragraph.Add(paragraph);
+               pageParagraphs.Add(paragraph);
             }
          }
          tempCan.Children.Add(pageContent);
